@@ -1,0 +1,83 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
+using System.Net;
+using System.Net.Mail;
+
+namespace esales_login_services
+{
+    public class sql_query
+    {
+        public int single_query(string qry)
+        {
+            int result = 0;
+            using (SqlConnection Conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ConnectionString))
+            {
+                using (SqlCommand cmd = new SqlCommand(qry, Conn))
+                {
+                    cmd.CommandType = CommandType.Text;
+                    Conn.Open();
+                    result = cmd.ExecuteNonQuery();
+                    Conn.Close();
+                    Conn.Dispose();
+                    cmd.Dispose();
+                }
+            }
+            return result;
+        }
+        public DataTable dt_query(string qry)
+        {
+            DataTable dt = new DataTable();
+            using (SqlConnection Conn = new SqlConnection(ConfigurationManager.ConnectionStrings["connectionString"].ConnectionString))
+            {
+                using (SqlCommand cmd = new SqlCommand(qry, Conn))
+                {
+                    cmd.CommandType = CommandType.Text;
+                    SqlDataAdapter dadpr = new SqlDataAdapter(cmd);
+                    dadpr.Fill(dt);
+                }
+            }
+            return dt;
+        }
+        public string send_email(string to, string bcc, string subject, string body, string email_username, string email_password)
+        {
+            string result = String.Empty;
+
+            string body1 = "<table width='100%' border='0' cellspacing='0' cellpadding='0' style='font-family:Arial;font-size:12px; background-color:#f0f6f8;'><tr><td style='height:54px;display:block;'><img src='https://portal.example/admin/logo.png' width='135' height='54'></td></tr><tr><td style=' height:22px;display:block;background-color: cadetblue;'>&nbsp;</td></tr><tr><td style='padding:5px 5px 5px 5px;'>" + body + "</td></tr><tr><td  align='right' style='color:#999999; font-size:11px; padding-right:10px;'>Powered by Example Industries Limited</td></tr><tr><td height='8' > </td></tr></table>";
+
+            MailMessage msg = new MailMessage();
+            String from_address = email_username;
+            msg.From = new MailAddress(from_address);
+            msg.To.Add(to);
+            String[] bcc_email = bcc.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (String bcc_email_address in bcc_email)
+            {
+                msg.Bcc.Add(new MailAddress(bcc_email_address));
+            }
+            msg.Subject = subject;
+            msg.Body = body1;
+            msg.IsBodyHtml = true;
+
+            NetworkCredential NetworkCred = new NetworkCredential();
+            NetworkCred.UserName = email_username;
+            NetworkCred.Password = email_password;
+            System.Net.Mail.SmtpClient mail = new System.Net.Mail.SmtpClient();
+            mail.Credentials = NetworkCred;
+            mail.Host = "smtp.office365.com";
+            mail.Port = 587;
+            mail.EnableSsl = true;
+
+            try
+            {
+                mail.Send(msg);
+                return result = "success";
+            }
+            catch (System.Exception ex)
+            {
+                return result = ex.Message.ToString();
+            }
+        }
+
+    }
+}
