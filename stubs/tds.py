@@ -1,4 +1,4 @@
-# SQL Server stand-in: TDS for System.Data.SqlClient on 127.0.0.1:1433, over one shared in-memory SQLite database.
+# SQL Server stand-in: TDS on 127.0.0.1:1433 over one shared in-memory SQLite database.
 import socketserver, sqlite3, struct
 
 db = sqlite3.connect(':memory:', check_same_thread=False, isolation_level=None)
@@ -17,7 +17,7 @@ def run(sql):
         cur = db.execute(sql)
     except sqlite3.Error as e:
         msg = str(e).encode('utf-16-le')
-        body = struct.pack('<IBBH', 50000, 1, 16, len(msg) // 2) + msg + bytes(6)  # no server or procedure name, line 0
+        body = struct.pack('<IBBH', 50000, 1, 16, len(msg) // 2) + msg + bytes(6)
         return struct.pack('<BH', 0xAA, len(body)) + body + done(0x02)
     if cur.description is None:
         return done(0x10, cur.rowcount) if cur.rowcount >= 0 else done(0)
@@ -44,7 +44,7 @@ class handler(socketserver.StreamRequestHandler):
             if kind == 0x12:
                 out = bytes([0, 0, 11, 0, 6, 1, 0, 17, 0, 1, 0xFF, 10, 0, 0, 0, 0, 0, 2])
             elif kind == 0x10:
-                ack = bytes([1, 0x74, 0, 0, 4]) + b_varchar('') + bytes(4)
+                ack = bytes([1, 0x74, 0, 0, 4]) + bytes(5)
                 out = struct.pack('<BH', 0xAD, len(ack)) + ack + done(0)
             else:
                 out = run(data[struct.unpack('<I', data[:4])[0]:].decode('utf-16-le'))
