@@ -46,7 +46,7 @@ namespace esales_login_services
 
             string body1 = "<table width='100%' border='0' cellspacing='0' cellpadding='0' style='font-family:Arial;font-size:12px; background-color:#f0f6f8;'><tr><td style='height:54px;display:block;'><img src='https://portal.example/admin/logo.png' width='135' height='54'></td></tr><tr><td style=' height:22px;display:block;background-color: cadetblue;'>&nbsp;</td></tr><tr><td style='padding:5px 5px 5px 5px;'>" + body + "</td></tr><tr><td  align='right' style='color:#999999; font-size:11px; padding-right:10px;'>Powered by Example Industries Limited</td></tr><tr><td height='8' > </td></tr></table>";
 
-            MailMessage msg = new MailMessage();
+            using MailMessage msg = new MailMessage();
             String from_address = email_username;
             msg.From = new MailAddress(from_address);
             msg.To.Add(to);
@@ -62,7 +62,7 @@ namespace esales_login_services
             NetworkCredential NetworkCred = new NetworkCredential();
             NetworkCred.UserName = email_username;
             NetworkCred.Password = email_password;
-            System.Net.Mail.SmtpClient mail = new System.Net.Mail.SmtpClient();
+            using System.Net.Mail.SmtpClient mail = new System.Net.Mail.SmtpClient();
             mail.Credentials = NetworkCred;
             mail.Host = "smtp.office365.com";
             mail.Port = 587;
