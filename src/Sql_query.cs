@@ -42,13 +42,10 @@ namespace esales_login_services
         }
         public string send_email(string to, string bcc, string subject, string body, string email_username, string email_password)
         {
-            string result = String.Empty;
-
             string body1 = "<table width='100%' border='0' cellspacing='0' cellpadding='0' style='font-family:Arial;font-size:12px; background-color:#f0f6f8;'><tr><td style='height:54px;display:block;'><img src='https://portal.example/admin/logo.png' width='135' height='54'></td></tr><tr><td style=' height:22px;display:block;background-color: cadetblue;'>&nbsp;</td></tr><tr><td style='padding:5px 5px 5px 5px;'>" + body + "</td></tr><tr><td  align='right' style='color:#999999; font-size:11px; padding-right:10px;'>Powered by Example Industries Limited</td></tr><tr><td height='8' > </td></tr></table>";
 
             using MailMessage msg = new MailMessage();
-            String from_address = email_username;
-            msg.From = new MailAddress(from_address);
+            msg.From = new MailAddress(email_username);
             msg.To.Add(to);
             String[] bcc_email = bcc.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (String bcc_email_address in bcc_email)
@@ -71,11 +68,11 @@ namespace esales_login_services
             try
             {
                 mail.Send(msg);
-                return result = "success";
+                return "success";
             }
             catch (System.Exception ex)
             {
-                return result = ex.Message.ToString();
+                return ex.Message;
             }
         }
 
