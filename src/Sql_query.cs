@@ -59,7 +59,7 @@ namespace esales_login_services
             NetworkCredential NetworkCred = new NetworkCredential();
             NetworkCred.UserName = email_username;
             NetworkCred.Password = email_password;
-            using System.Net.Mail.SmtpClient mail = new System.Net.Mail.SmtpClient();
+            using SmtpClient mail = new SmtpClient();
             mail.Credentials = NetworkCred;
             mail.Host = "smtp.office365.com";
             mail.Port = 587;
